@@ -105,7 +105,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow
 
             _logger.LogInformation($"Events received: {oEvents.Count}. "
                                    + $"Last event ID: {result.LastEventId}. "
-                                   + $"Last event time: {config.LastEventDateTime}");
+                                   + $"Last event time: {result.LastEventDateTime}");
 
             // The cursor is returned only if the push succeeds. A failed push throws, the old
             // cursor is kept, and the same events are sent again on the next run.

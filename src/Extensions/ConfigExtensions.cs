@@ -14,13 +14,12 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Extensions
             var timeout = defaultValue;
 
             var configTimeout = config.Timeout;
-            // Zero or negative values keep the default. The log says seconds, while the interface
-            // documents milliseconds.
+            // Zero or negative values keep the default.
             if (configTimeout > 0)
             {
                 timeout = configTimeout;
                 logger.LogInformation("Task configuration overrides default operation timeout "
-                                      + $"from {defaultValue} seconds to {configTimeout} seconds.");
+                                      + $"from {defaultValue} milliseconds to {configTimeout} milliseconds.");
             }
 
             return timeout;

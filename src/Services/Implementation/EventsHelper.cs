@@ -18,12 +18,10 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Services.Implementation
         public static EventManager GetEventManager(RequestData requestData,
             int timeout)
         {
-            // TimeSpan.Milliseconds is only the millisecond component, 0 to 999. For example, 30
-            // gives 30 seconds, which yields 0.
             var client = new VimClientImpl
             {
                 IgnoreServerCertificateErrors = false, 
-                ServiceTimeout = TimeSpan.FromSeconds(timeout).Milliseconds
+                ServiceTimeout = timeout
             };
             
             client.Connect($"https://{requestData.ServiceUri}/sdk");
