@@ -17,6 +17,11 @@ namespace VMware.Vim
         }
 
         /// <summary>
+        /// The session this view reads through.
+        /// </summary>
+        public VimClientImpl Client => _client;
+
+        /// <summary>
         /// The event with the highest key, as of the last UpdateViewData; null when there is none.
         /// </summary>
         public Event LatestEvent { get; private set; }

@@ -21,6 +21,10 @@ namespace VMware.Vim
 
         private string _password;
 
+        private IReadOnlyList<Event> _events;
+
+        private bool _loggedIn;
+
         /// <summary>
         /// Held only: the stand-in has no certificate.
         /// </summary>
@@ -33,7 +37,11 @@ namespace VMware.Vim
 
         public ServiceContent ServiceContent { get; private set; }
 
-        internal IReadOnlyList<Event> Events { get; private set; }
+        /// <summary>
+        /// The server's events; readable only while logged in.
+        /// </summary>
+        internal IReadOnlyList<Event> Events =>
+            _loggedIn ? _events : throw new InvalidOperationException("The session is not logged in.");
 
         /// <summary>
         /// Opens the server at url; throws as an unreachable server does when it has no inventory file.
@@ -49,7 +57,7 @@ namespace VMware.Vim
             var root = inventory.RootElement;
             _userName = root.GetProperty("UserName").GetString();
             _password = root.GetProperty("Password").GetString();
-            Events = root.GetProperty("Events").EnumerateArray().Select(ReadEvent).ToList();
+            _events = root.GetProperty("Events").EnumerateArray().Select(ReadEvent).ToList();
             ServiceContent = new ServiceContent
             {
                 EventManager = new ManagedObjectReference {Type = "EventManager", Value = "EventManager"}
@@ -63,6 +71,15 @@ namespace VMware.Vim
         {
             if (userName != _userName || password != _password)
                 throw new UnauthorizedAccessException("Cannot complete login due to an incorrect user name or password.");
+            _loggedIn = true;
+        }
+
+        /// <summary>
+        /// Ends the session that Login opened.
+        /// </summary>
+        public void Logout()
+        {
+            _loggedIn = false;
         }
 
         private static Event ReadEvent(JsonElement element)

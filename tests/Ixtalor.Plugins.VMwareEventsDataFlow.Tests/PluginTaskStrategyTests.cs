@@ -80,6 +80,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Tests
             Assert.Equal("esx-2", (string) events[2]["Vm"]["SourceHost"]["Name"]);
             Assert.Equal(15L, result["LastEventId"]);
             Assert.Equal(T0.AddMinutes(5), result["LastEventDateTime"]);
+            Assert.True(Assert.Single(_api.Responses).Disposed);
 
             // The host hands the returned cursor back; with nothing new, nothing is sent.
             foreach (var pair in result)
@@ -171,12 +172,30 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Tests
         {
             public List<(HttpRequestMessage Request, string Body)> Requests { get; } = new();
 
+            public List<TrackedResponse> Responses { get; } = new();
+
             public HttpStatusCode Status { get; set; } = HttpStatusCode.OK;
 
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 Requests.Add((request, await request.Content.ReadAsStringAsync(cancellationToken)));
-                return new HttpResponseMessage(Status);
+                Responses.Add(new TrackedResponse(Status));
+                return Responses[^1];
+            }
+        }
+
+        private sealed class TrackedResponse : HttpResponseMessage
+        {
+            public TrackedResponse(HttpStatusCode status) : base(status)
+            {
+            }
+
+            public bool Disposed { get; private set; }
+
+            protected override void Dispose(bool disposing)
+            {
+                Disposed = true;
+                base.Dispose(disposing);
             }
         }
 

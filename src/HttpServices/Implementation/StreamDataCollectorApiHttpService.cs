@@ -47,7 +47,8 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.HttpServices.Implementation
             client.DefaultRequestHeaders.TryAddWithoutValidation(Constants.UserspaceHeader, userspaceId.ToString());
             
             // Each post is limited to 30 seconds, separately from the task timeout.
-            var response = await client.PostAsync(uri, content, new CancellationTokenSource(_defaultTimeout).Token);
+            using var timeoutSource = new CancellationTokenSource(_defaultTimeout);
+            using var response = await client.PostAsync(uri, content, timeoutSource.Token);
             // A non-success status throws, so the strategy never returns the advanced cursor.
             response.EnsureSuccessStatusCode();
         }

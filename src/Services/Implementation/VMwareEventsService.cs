@@ -25,10 +25,17 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Services.Implementation
         public Event GetLastEvent(RequestData requestData, int timeout)
         {
             var eventManager = EventsHelper.GetEventManager(requestData, timeout);
-            // UpdateViewData refreshes the view so that LatestEvent holds the current value.
-            eventManager.UpdateViewData();
+            try
+            {
+                // UpdateViewData refreshes the view so that LatestEvent holds the current value.
+                eventManager.UpdateViewData();
 
-            return eventManager.LatestEvent;
+                return eventManager.LatestEvent;
+            }
+            finally
+            {
+                eventManager.Client.Logout();
+            }
         }
 
         /// <inheritdoc />
@@ -55,9 +62,16 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Services.Implementation
                 MaxCount = MaxEventsCount
             };
 
-            // BeginTime is inclusive, so the event under the cursor comes back again. Filtering by
-            // key > lastEventId drops it and any other events already seen.
-            return eventManager.QueryEvents(eventFilterSpec).Where(val => val.Key > lastEventId).ToList();
+            try
+            {
+                // BeginTime is inclusive, so the event under the cursor comes back again. Filtering by
+                // key > lastEventId drops it and any other events already seen.
+                return eventManager.QueryEvents(eventFilterSpec).Where(val => val.Key > lastEventId).ToList();
+            }
+            finally
+            {
+                eventManager.Client.Logout();
+            }
         }
     }
 }
