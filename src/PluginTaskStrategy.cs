@@ -84,18 +84,18 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow
 
             _logger.LogInformation("Retrieving VMware events...");
             
-            var oEvents = GetVMwareEvents(requestData, config.LastEventId, config.LastEventDateTime, timeout).ToList();
+            var events = GetVMwareEvents(requestData, config.LastEventId, config.LastEventDateTime, timeout).ToList();
 
             // If any events found
-            if (oEvents.Any())
+            if (events.Any())
             {
                 // The cursor moves to the highest key even when some of these events are later
                 // dropped during serialization, so those events are skipped for good.
-                var maxKey = oEvents.Max(val => val.Key);
+                var maxKey = events.Max(val => val.Key);
                 result.LastEventId = maxKey;
                 // The timestamp comes from the event that holds the highest key, so the next
                 // query's BeginTime stays with that event.
-                result.LastEventDateTime = oEvents.FirstOrDefault(t => t.Key == maxKey)?.CreatedTime;
+                result.LastEventDateTime = events.FirstOrDefault(t => t.Key == maxKey)?.CreatedTime;
             }
             else
             {
@@ -103,13 +103,13 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow
                 return result.ToDictionary();
             }
 
-            _logger.LogInformation($"Events received: {oEvents.Count}. "
+            _logger.LogInformation($"Events received: {events.Count}. "
                                    + $"Last event ID: {result.LastEventId}. "
                                    + $"Last event time: {result.LastEventDateTime}");
 
             // The cursor is returned only if the push succeeds. A failed push throws, the old
             // cursor is kept, and the same events are sent again on the next run.
-            await _streamDataCollectorApiHttpService.PushEvents(streamKey, oEvents, userspaceId);
+            await _streamDataCollectorApiHttpService.PushEvents(streamKey, events, userspaceId);
 
             return result.ToDictionary();
         }

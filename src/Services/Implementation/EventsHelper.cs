@@ -38,9 +38,9 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Services.Implementation
                 VmEvent vmEvent = null;
                 // DrsVmMigratedEvent must be tested before VmMigratedEvent, because it matches
                 // that type too. It reuses the migration mapping and then overrides EventType.
-                if (@event is DrsVmMigratedEvent dRsVmMigratedEvent)
+                if (@event is DrsVmMigratedEvent drsVmMigratedEvent)
                 {
-                    vmEvent = new VmEvent(dRsVmMigratedEvent) {EventType = "vim.event.DrsVmMigratedEvent"};
+                    vmEvent = new VmEvent(drsVmMigratedEvent) {EventType = "vim.event.DrsVmMigratedEvent"};
                 }
                 else if (@event is VmMigratedEvent vmMigratedEvent)
                 {
@@ -57,10 +57,9 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Services.Implementation
 
                 // Host added and removed events are queried but match no branch here, so they are
                 // dropped from the body.
-                if (vmEvent != default)
+                if (vmEvent != null)
                 {
-                    var str = JsonConvert.SerializeObject(vmEvent, Formatting.Indented);
-                    vmEvents.Add(str);
+                    vmEvents.Add(JsonConvert.SerializeObject(vmEvent, Formatting.Indented));
                 }
             }
 
