@@ -1,4 +1,5 @@
 using System;
+using Ixtalor.Plugins.VMwareEventsDataFlow.Configuration;
 using VMware.Vim;
 
 #pragma warning disable 1591
@@ -37,7 +38,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Models
         public VmEvent(VmMigratedEvent @event)
         {
             Key = @event.Key;
-            EventType = "vim.event.VmMigratedEvent";
+            EventType = Constants.EventTypes.MigratedEvent;
             ChainId = @event.ChainId;
             CreatedTime = @event.CreatedTime;
             UserName = @event.UserName;
@@ -98,7 +99,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Models
         public VmEvent(VmCreatedEvent @event)
         {
             Key = @event.Key;
-            EventType = "vim.event.VmCreatedEvent";
+            EventType = Constants.EventTypes.VmCreatedEvent;
             ChainId = @event.ChainId;
             CreatedTime = @event.CreatedTime;
             UserName = @event.UserName;
@@ -139,7 +140,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Models
         public VmEvent(VmRemovedEvent @event)
         {
             Key = @event.Key;
-            EventType = "vim.event.VmRemovedEvent";
+            EventType = Constants.EventTypes.VmRemovedEvent;
             ChainId = @event.ChainId;
             CreatedTime = @event.CreatedTime;
             UserName = @event.UserName;

@@ -40,7 +40,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Services.Implementation
                 // that type too. It reuses the migration mapping and then overrides EventType.
                 if (@event is DrsVmMigratedEvent drsVmMigratedEvent)
                 {
-                    vmEvent = new VmEvent(drsVmMigratedEvent) {EventType = "vim.event.DrsVmMigratedEvent"};
+                    vmEvent = new VmEvent(drsVmMigratedEvent) {EventType = Configuration.Constants.EventTypes.DrsVmMigratedEvent};
                 }
                 else if (@event is VmMigratedEvent vmMigratedEvent)
                 {
