@@ -115,7 +115,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow
         }
 
         /// <summary>
-        /// Checks execution time
+        /// Checks whether this is the first run; if so, sets the cursor at the latest event
         /// </summary>
         /// <param name="result">Last call result</param>
         /// <param name="requestData">VMware request data</param>

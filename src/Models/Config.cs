@@ -18,7 +18,7 @@ namespace Ixtalor.Plugins.VMwareEventsDataFlow.Models
         public long UserspaceId { get; set; }
 
         /// <summary>
-        /// EventsCount is not read by the code shown here.
+        /// EventsCount is not read by this plugin.
         /// </summary>
         public int EventsCount { get; set; }
 
